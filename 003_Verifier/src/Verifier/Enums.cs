@@ -1,0 +1,30 @@
+namespace Verifier
+{
+	/// <summary>
+	/// An uninitialized ConveyerState is Start.
+	/// </summary>
+	public enum ConveyerState 
+	{ 
+		Start, 
+		Working, 
+		Stopped, 
+		Finished 
+	};
+	public enum RecipientsSourceType 
+	{ 
+		List,
+		Database, 
+		Text, 
+		WAB, 
+		Outlook 
+	};
+	/// <summary>
+	/// The default value is None.
+	/// </summary>
+	public enum DomainAction 
+	{ 
+		None, 
+		MarkBad, 
+		MarkGood 
+	};
+}
