@@ -16,7 +16,8 @@ namespace Verifier
 		Database, 
 		Text, 
 		WAB, 
-		Outlook 
+		Outlook,
+		File
 	};
 	/// <summary>
 	/// The default value is None.

@@ -15,6 +15,7 @@ namespace Verifier
 		//***************************Vars**************************
 		private System.Windows.Forms.MainMenu mainMenu;
 		private System.Windows.Forms.MenuItem menuItemSettings;
+		private System.Windows.Forms.MenuItem menuItemDBConnectionManager;
 		private System.Windows.Forms.MenuItem menuItemExit;
 		private System.Windows.Forms.MenuItem MenuItemHelp;
 
@@ -118,6 +119,7 @@ namespace Verifier
             this.menuItemSaveBad = new System.Windows.Forms.MenuItem();
             this.menuItem9 = new System.Windows.Forms.MenuItem();
             this.menuItemSettings = new System.Windows.Forms.MenuItem();
+            this.menuItemDBConnectionManager = new System.Windows.Forms.MenuItem();
             this.menuItem6 = new System.Windows.Forms.MenuItem();
             this.menuItemExit = new System.Windows.Forms.MenuItem();
             this.MenuHelp = new System.Windows.Forms.MenuItem();
@@ -178,6 +180,7 @@ namespace Verifier
             this.menuItemSaveBad,
             this.menuItem9,
             this.menuItemSettings,
+            this.menuItemDBConnectionManager,
             this.menuItem6,
             this.menuItemExit});
             this.menuFile.Text = "File";
@@ -235,14 +238,20 @@ namespace Verifier
             this.menuItemSettings.Text = "Settings";
             this.menuItemSettings.Click += new System.EventHandler(this.menuItemSettings_Click);
             // 
+            // menuItemDBConnectionManager
+            // 
+            this.menuItemDBConnectionManager.Index = 9;
+            this.menuItemDBConnectionManager.Text = "Database Sources";
+            this.menuItemDBConnectionManager.Click += new System.EventHandler(this.menuItemDBConnectionManager_Click);
+            // 
             // menuItem6
             // 
-            this.menuItem6.Index = 9;
+            this.menuItem6.Index = 10;
             this.menuItem6.Text = "-";
             // 
             // menuItemExit
             // 
-            this.menuItemExit.Index = 10;
+            this.menuItemExit.Index = 11;
             this.menuItemExit.Text = "Exit";
             this.menuItemExit.Click += new System.EventHandler(this.menuItemExit_Click);
             // 
@@ -762,6 +771,16 @@ namespace Verifier
 
 		private void menuItemDBConnectionManager_Click(object sender, System.EventArgs e)
 		{
+			Common.DialogBase dlg = new Common.DialogBase();
+			dlg.Text = "Database Sources";
+			dlg.ClientSize = new Size(736, 512);
+			Common.DBSourceBox box = new Common.DBSourceBox();
+			box.Dock = DockStyle.Fill;
+			box.emailBox.GetColor = new EmailListBox.delegateGetColor(GetColor);
+			dlg.Controls.Add(box);
+			box.Bind(AppGlobals.Databases, AppGlobals.DBSources);
+			dlg.ShowDialog(this);
+			dlg.Dispose();
 		}
 
 		private void menuItemSendingResults_Click(object sender, System.EventArgs e)

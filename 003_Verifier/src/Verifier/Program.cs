@@ -13,6 +13,8 @@ namespace Verifier
 		public static Common.TextLog Log;
 		public static Common.ApplicationUpdateData ApplicationUpdateData;
 		public static Common.SendingResults SendingResults;
+		public static Common.Databases Databases;
+		public static Common.DBSources DBSources;
 
 		public static Common.Registration Registration;
 
@@ -98,6 +100,8 @@ namespace Verifier
 			Settings     = Settings.Load(FileNames.Settings);
 			DomainRules  = DomainRules.Deserialize(FileNames.DomainRules);
 			Log          = new Common.TextLog(FileNames.Log);
+			Databases    = Common.SavedList.Deserialize<Common.Databases>(FileNames.Databases);
+			DBSources    = Common.SavedList.Deserialize<Common.DBSources>(FileNames.DBSources);
 			ApplicationUpdateData = new Common.ApplicationUpdateData(
 				"http://www.vendor-site.example/upgrade/emailverifier/", "update.xml");
 			SendingResults = new Common.SendingResults();
@@ -167,6 +171,8 @@ namespace Verifier
 		public static string DomainRules;
 		public static string Help;
 		public static string Log;
+		public static string Databases;
+		public static string DBSources;
 		
 		static FileNames()
 		{
@@ -174,6 +180,8 @@ namespace Verifier
 			DomainRules   = Application.StartupPath + "\\Data\\DomainRules.bin";
 			Help          = Application.StartupPath + "\\Help.chm";
 			Log           = Application.StartupPath + "\\Data\\Log.txt";
+			Databases     = Application.StartupPath + "\\Data\\Databases.bin";
+			DBSources     = Application.StartupPath + "\\Data\\DBSources.bin";
 		}
 	}
 }

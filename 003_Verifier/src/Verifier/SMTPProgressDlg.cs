@@ -41,6 +41,10 @@ public class SMTPProgressDlg : Common.DialogBase {
 	// EVENTS DECLARATIONS
 	private EventHandler IdleEventHandler;
 
+	public SMTPProgressDlg() {
+		InitializeComponent();
+	}
+
 	// =========================================================
 	protected override void Dispose( bool disposing ) 
 	// =========================================================

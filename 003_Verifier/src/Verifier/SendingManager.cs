@@ -38,6 +38,10 @@ public class SendingManager {
 	/// </summary>
 	public int CountFailed {get{return CountProcessed - statescnt[1];}}
 
+	public void Add(int code) {
+		lock (this) statescnt[code]++;
+	}
+
 	public SendingManager() {
 		this.statescnt = new int[AppGlobals.SendingResults.Count];
 	}

@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Common;
+using Engine.DNS;
+using Verifier;
+using Xunit;
+
+namespace Tests
+{
+	public class VerificationTests
+	{
+		public VerificationTests()
+		{
+			App.Init();
+		}
+
+		[Fact]
+		public void RunSortsTheListIntoGoodAndBad()
+		{
+			Conveyer run = App.Verify("known@good.test", "nobody@good.test", "not an address", "someone@missing.test");
+
+			SimpleSource files = AppGlobals.SimpleSource;
+			Assert.Equal("known@good.test\n", App.Read(files.FileNameGood));
+			string[] bad = App.Read(files.FileNameBad).Split('\n');
+			Assert.Equal(new[] { "Bad", "nobody@good.test", "someone@missing.test" }, bad.Where(l => l.Length > 0).OrderBy(l => l));
+			string log = App.Read(files.FileNameLog);
+			Assert.Contains("nobody@good.test\tmx.good.test\tBad email address", log);
+			Assert.Contains("550 5.1.1 <nobody@good.test>: user unknown", log);
+			Assert.Contains("someone@missing.test\t\tDomain does not exist", log);
+			Assert.Equal(4, run.SendMgr.CountTotal);
+			Assert.Equal(1, run.SendMgr.CountOK);
+			Assert.Equal(3, run.SendMgr.CountFailed);
+			Assert.Equal(ConveyerState.Finished, run.State);
+			Assert.Contains("Complete verification of Contact list", App.Read(AppGlobals.Log.FileName));
+		}
+
+		[Fact]
+		public void DomainRulesAndCachedDomainsNeedNoServer()
+		{
+			AppGlobals.DomainRules.Add(new DomainRule("rules.test", DomainAction.MarkBad));
+			AppGlobals.DomainRules.Add(new DomainRule("good.test", DomainAction.MarkGood));
+			App.Verify("a@gone.test");
+			App.Verify("a@rules.test", "nobody@good.test", "b@gone.test");
+
+			string log = App.Read(AppGlobals.SimpleSource.FileNameLog);
+			Assert.Contains("a@rules.test\tDomain Rule\tMarked as Bad", log);
+			Assert.Contains("nobody@good.test\tDomain Rule\tOK", log);
+			Assert.Contains("b@gone.test\tRule\tDomain does not exist", log);
+			Assert.Equal("nobody@good.test\n", App.Read(AppGlobals.SimpleSource.FileNameGood));
+		}
+
+		[Fact]
+		public void TrialStopsAtTheLimitAndSaysWhy()
+		{
+			Form owner = new Form();
+			owner.CreateControl();
+			AppGlobals.MainForm = null;
+			string[] list = Enumerable.Range(0, AppGlobals.TrialLimit + 5).Select(i => "bad" + i).ToArray();
+			using (Modal modal = new Modal("OK"))
+			{
+				Conveyer run = App.Verify(list);
+				Modal.Pump(() => modal.Seen.Count > 0);
+				Assert.Equal(AppGlobals.TrialLimit, run.SendMgr.CountProcessed);
+				Assert.Contains("Free edition of the tool verify only first 50 addresses", modal.All);
+			}
+		}
+
+		[Fact]
+		public void StopEndsTheRun()
+		{
+			File.WriteAllLines(AppGlobals.SimpleSource.FileNameSource, Enumerable.Repeat("known@good.test", 40));
+			RecipientsSource source = new RecipientsSource();
+			source.Type = RecipientsSourceType.Text;
+			source.TextSource = AppGlobals.SimpleSource;
+			AppGlobals.Conveyer.source = source;
+			AppGlobals.Conveyer.Start();
+			Modal.Pump(() => AppGlobals.Conveyer.State == ConveyerState.Working);
+			AppGlobals.Conveyer.Stop();
+			Modal.Pump(() => !AppGlobals.Conveyer.Busy);
+			Assert.Equal(ConveyerState.Stopped, AppGlobals.Conveyer.State);
+			Assert.True(AppGlobals.Conveyer.SendMgr.CountProcessed < 40);
+		}
+
+		[Fact]
+		public void ConnectionTestReachesTheMailServerAndCancelAbortsTheRun()
+		{
+			TestDlg dlg = new TestDlg();
+			dlg.Open(AppGlobals.Settings.SMTPSettings);
+			dlg.StartTest();
+			Assert.Contains("Connected to mx.good.test (127.0.0.1): 220", dlg.textBox.Text);
+
+			AppGlobals.Settings.SMTPSettings.CheckConnection = true;
+			using (new Modal("Cancel"))
+				Assert.False(AppGlobals.Conveyer.CheckConnection());
+			using (new Modal("Continue"))
+				Assert.True(AppGlobals.Conveyer.CheckConnection());
+		}
+
+		[Fact]
+		public void ResultsMapTheServerReplies()
+		{
+			SendingResults results = AppGlobals.SendingResults;
+			Assert.Equal(1, results.Get(250, "ok").Code);
+			Assert.Equal(3, results.Get(550, "550 5.1.1 user unknown").Code);
+			Assert.Equal(13, results.Get(554, "554 blocked, listed at a blacklist").Code);
+			Assert.Equal(7, results.Get(552, "552 mailbox full").Code);
+			Assert.Equal(9, results.Get(421, "421 try again later").Code);
+			Assert.Equal(6, results.Get(SendingResults.DomainNotFound, "").Code);
+			Assert.Equal(8, results.Get(SendingResults.ConnectFailed, "").Code);
+			Assert.Equal(2, results.Get(0, "").Code);
+		}
+
+		[Fact]
+		public void ResolverTellsAMissingDomainFromASilentServer()
+		{
+			DnsResolver resolver = new DnsResolver();
+			Assert.Equal(new[] { "mx.good.test" }, resolver.GetMX("good.test"));
+			Assert.True(Assert.Throws<DnsException>(() => resolver.GetMX("missing.test")).NameError);
+			string[] servers = DnsResolver.DnsServers;
+			try
+			{
+				DnsResolver.DnsServers = new string[] { "127.0.0.2" };
+				DnsResolver.Timeout = 500;
+				Assert.False(Assert.Throws<DnsException>(() => resolver.GetMX("good.test")).NameError);
+			}
+			finally
+			{
+				DnsResolver.DnsServers = servers;
+				DnsResolver.Timeout = 3000;
+			}
+		}
+	}
+}
