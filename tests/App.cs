@@ -21,6 +21,8 @@ namespace Tests
 				AppGlobals.Registration = new Common.Registration("vendor-site.example", "EV", "verifier", AppGlobals.HKEY);
 				AppGlobals.Start();
 			}
+			AppGlobals.Conveyer.Finished = null;
+			AppGlobals.MainForm = null;
 			Engine.SMTP.SMTPSettings smtp = AppGlobals.Settings.SMTPSettings;
 			smtp.MailFROM = "verifier@good.test";
 			smtp.DomainForHELO = "good.test";

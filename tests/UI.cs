@@ -80,6 +80,20 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// Answers a file dialog with the path.
+		/// </summary>
+		public static Func<Form, bool> FileDialog(string path)
+		{
+			return form =>
+			{
+				ComboBox name = Find<ComboBox>(form, c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+				if (name == null) return Press(form, "Yes") || Press(form, "OK");
+				name.Text = path;
+				return Press(form, "Save") || Press(form, "Open");
+			};
+		}
+
+		/// <summary>
 		/// Runs this thread's messages until done, failing after the timeout.
 		/// </summary>
 		public static void Pump(Func<bool> done, int milliseconds = 30000)

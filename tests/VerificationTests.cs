@@ -54,9 +54,8 @@ namespace Tests
 		[Fact]
 		public void TrialStopsAtTheLimitAndSaysWhy()
 		{
-			Form owner = new Form();
-			owner.CreateControl();
-			AppGlobals.MainForm = null;
+			AppGlobals.MainForm = new MainForm();
+			Assert.NotEqual(IntPtr.Zero, AppGlobals.MainForm.Handle);
 			string[] list = Enumerable.Range(0, AppGlobals.TrialLimit + 5).Select(i => "bad" + i).ToArray();
 			using (Modal modal = new Modal("OK"))
 			{

@@ -20,6 +20,7 @@ namespace Registration
 			bool createdNew;
 
 			mutex = new Mutex(true, "Live Email Verifier Component", out createdNew);
+			createdNew = createdNew && Common.Tools.FirstInstance("Live Email Verifier Component");
 			// Another process already owns the mutex name, so only one copy runs.
 			if (!createdNew) 
 			{

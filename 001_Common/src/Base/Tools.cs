@@ -17,6 +17,22 @@ namespace Common
 
 	public class Tools
 	{
+		[System.Runtime.InteropServices.DllImport("libc")]
+		private static extern int flock(int fd, int operation);
+		private static FileStream instanceLock;
+
+		/// <summary>
+		/// Named mutexes do not reach other processes under Mono; there a locked file tells
+		/// whether another instance runs.
+		/// </summary>
+		public static bool FirstInstance(string name)
+		{
+			if (Environment.OSVersion.Platform != PlatformID.Unix)
+				return true;
+			instanceLock = new FileStream(Path.Combine(Path.GetTempPath(), name + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+			return flock((int)instanceLock.SafeFileHandle.DangerousGetHandle(), 6) == 0;
+		}
+
 		/// <summary>
 		/// Hands a URL or mailto link to the desktop; without a handler the user is told so.
 		/// </summary>

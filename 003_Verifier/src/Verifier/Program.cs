@@ -62,6 +62,7 @@ namespace Verifier
 				// file is touched. The mutex is kept in a static field so it stays referenced
 				// while the process runs.
 				mutex = new System.Threading.Mutex(true, "Live Email Verifier", out bIsNew);
+				bIsNew = bIsNew && Common.Tools.FirstInstance("Live Email Verifier");
 				if (!bIsNew)
 				{
 					MessageBox.Show("Application is already running!", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
