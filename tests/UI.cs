@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace Tests
 {
 	/// <summary>
-	/// Answers the modal windows that the code under test opens on this thread, and records what
+	/// Answers the windows that the code under test opens on this thread, and records what
 	/// they said.
 	/// </summary>
 	public class Modal : IDisposable
@@ -21,11 +21,13 @@ namespace Tests
 		/// <param name="act">Gets each new modal window; returns false to look again later.</param>
 		public Modal(Func<Form, bool> act)
 		{
+			foreach (Form form in Application.OpenForms.Cast())
+				handled.Add(form);
 			timer.Interval = 100;
 			timer.Tick += delegate
 			{
 				foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
-					if (form.Visible && form.Modal && !handled.Contains(form))
+					if (form.Visible && !handled.Contains(form))
 					{
 						string text = Text(form);
 						if (act(form))
@@ -75,7 +77,7 @@ namespace Tests
 		{
 			Button found = Find<Button>(form, b => b.Text == button);
 			if (found == null) return false;
-			found.PerformClick();
+			found.BeginInvoke(new MethodInvoker(found.PerformClick));
 			return true;
 		}
 
