@@ -21,6 +21,7 @@ namespace Tests
 				AppGlobals.Registration = new Common.Registration("vendor-site.example", "EV", "verifier", AppGlobals.HKEY);
 				AppGlobals.Start();
 			}
+			Modal.Pump(() => !AppGlobals.Conveyer.Busy);
 			AppGlobals.Conveyer.Finished = null;
 			AppGlobals.MainForm = null;
 			Engine.SMTP.SMTPSettings smtp = AppGlobals.Settings.SMTPSettings;

@@ -72,7 +72,7 @@ namespace Tests
 			string processed = null;
 			using (new Modal(form =>
 			{
-				if (!(form is SMTPProgressDlg) || box.toolBarButtonStart.Enabled == false) return false;
+				if (!(form is SMTPProgressDlg) || !box.toolBarButtonStart.Enabled || ((SMTPProgressDlg)form).buttonStop.Enabled) return false;
 				processed = string.Join(",", new[] { "LabelTotal", "LabelProcessed", "LabelSucc", "LabelErr" }.Select(n => form.Controls[n].Text));
 				form.Close();
 				return true;
@@ -80,10 +80,12 @@ namespace Tests
 			{
 				box.Start();
 			}
+			Modal.Pump(() => !AppGlobals.Conveyer.Busy);
 			Assert.Equal("3,3,1,2", processed);
 			Assert.Equal("known@good.test", box.textBoxGood.Text.Trim());
 			Assert.Contains("nobody@good.test", box.textBoxBad.Text);
 			owner.Dispose();
+			AppGlobals.MainForm.Dispose();
 		}
 	}
 }

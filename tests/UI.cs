@@ -17,6 +17,7 @@ namespace Tests
 		public List<string> Seen = new List<string>();
 		private System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 		private HashSet<Form> handled = new HashSet<Form>();
+		private Dictionary<Form, DateTime> first = new Dictionary<Form, DateTime>();
 
 		/// <param name="act">Gets each new modal window; returns false to look again later.</param>
 		public Modal(Func<Form, bool> act)
@@ -30,10 +31,17 @@ namespace Tests
 					if (form.Visible && !handled.Contains(form))
 					{
 						string text = Text(form);
+						if (!first.ContainsKey(form)) first[form] = DateTime.Now;
 						if (act(form))
 						{
 							handled.Add(form);
 							Seen.Add(text);
+						}
+						else if (DateTime.Now - first[form] > TimeSpan.FromSeconds(30))
+						{
+							handled.Add(form);
+							Seen.Add("Not answered: " + text);
+							form.BeginInvoke(new MethodInvoker(form.Close));
 						}
 					}
 			};

@@ -54,8 +54,6 @@ namespace Tests
 		[Fact]
 		public void TrialStopsAtTheLimitAndSaysWhy()
 		{
-			AppGlobals.MainForm = new MainForm();
-			Assert.NotEqual(IntPtr.Zero, AppGlobals.MainForm.Handle);
 			string[] list = Enumerable.Range(0, AppGlobals.TrialLimit + 5).Select(i => "bad" + i).ToArray();
 			using (Modal modal = new Modal("OK"))
 			{

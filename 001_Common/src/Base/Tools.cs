@@ -64,9 +64,9 @@ namespace Common
 		public static void Information(Control owner, string text)
 		{
 			if (owner != null && owner.IsHandleCreated && owner.InvokeRequired)
-				owner.Invoke(new VoidDelegate(delegate { Information(owner, text); }));
+				owner.Invoke(new VoidDelegate(delegate { Information(text); }));
 			else
-				MessageBox.Show(owner, text, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				Information(text);
 		}
 
 		public static void Warning(string text)

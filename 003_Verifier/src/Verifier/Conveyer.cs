@@ -94,6 +94,7 @@ namespace Verifier
 		{
 			StartTime = DateTime.Now;
 			SendMgr = new SendingManager();
+			SharewareStop = false;
 			SendMgr.CountTotal = source.GetCount();
 
 			tasks.Clear();
