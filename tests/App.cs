@@ -34,6 +34,7 @@ namespace Tests
 			smtp.CheckConnection = false;
 			Engine.DNS.DnsResolver.DnsServers = new string[] { "127.0.0.1" };
 			AppGlobals.Settings.DisableVisibility = true;
+			AppGlobals.Settings.DontCheckGoodEmailsWithin = AppGlobals.Settings.DontCheckBadEmailsWithin = false;
 			AppGlobals.DomainRules.Clear();
 		}
 

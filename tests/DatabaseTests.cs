@@ -1,0 +1,148 @@
+using System;
+using System.Data.Odbc;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Common;
+using Verifier;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Database sources against MariaDB (database verifier_test, user verifier) through the OLE DB
+	/// stand-in.
+	/// </summary>
+	public class DatabaseTests
+	{
+		public DatabaseTests()
+		{
+			App.Init();
+			Sql("DROP TABLE IF EXISTS contacts");
+			Sql("CREATE TABLE contacts (Email VARCHAR(100), Date DATETIME, Code INT, Result VARCHAR(100), Description VARCHAR(200), " +
+				"SMTPServer VARCHAR(100), SMTPServerReply VARCHAR(200), Log TEXT)");
+			Sql("INSERT INTO contacts (Email) VALUES ('known@good.test'), ('nobody@good.test'), ('wrong')");
+			for (int i = 0; i < 27; i++)
+				Sql("INSERT INTO contacts (Email, Code, Log) VALUES ('z" + i.ToString("00") + "@x.test', 1, 'log " + i + "')");
+		}
+
+		private static object Sql(string sql)
+		{
+			using (OdbcConnection cn = new OdbcConnection("Driver={MariaDB Unicode};Server=127.0.0.1;UID=verifier;PWD=verifier;Database=verifier_test"))
+			{
+				cn.Open();
+				return new OdbcCommand(sql, cn).ExecuteScalar();
+			}
+		}
+
+		private static DBSource Source()
+		{
+			Database database = new Database();
+			database.Name = "test";
+			database.DataProvider = DataProviderEnum.MYSQL;
+			database.DataSource = "127.0.0.1";
+			database.UserID = database.Password = "verifier";
+			database.InitConnectionString();
+			database.cnstring += ";DATABASE=verifier_test";
+			DBSource source = new DBSource();
+			source.Name = "contacts";
+			source.Database = database;
+			source.Table = database.GetTable("contacts");
+			foreach (FieldMapping mapping in source.FieldMappings)
+				mapping.TableField = mapping.Name;
+			return source;
+		}
+
+		[Fact]
+		public void TheWizardConnectsToMySqlAndNamesTheDatabase()
+		{
+			Database database = new Database();
+			Databases databases = new Databases();
+			string done = "";
+			using (new Modal(form =>
+			{
+				DatabaseWizard wizard = form as DatabaseWizard;
+				if (wizard == null) return Modal.Press(form, "OK");
+				string step = Modal.Find<TabControl>(form, t => true).SelectedTab.Text;
+				if (done.EndsWith(step + ";")) return false;
+				Func<string, object> field = name => typeof(DatabaseWizard).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
+				if (step == "Provider") wizard.radioButtonMySQL.Checked = true;
+				if (step == "Server")
+				{
+					((TextBox)field("textBoxServerName")).Text = "127.0.0.1";
+					((TextBox)field("textBoxUserName")).Text = ((TextBox)field("textBoxPassword")).Text = "verifier";
+				}
+				if (step == "Database") ((ComboBox)field("comboBoxDatabase")).SelectedItem = "verifier_test";
+				if (step == "Finish") ((TextBox)field("textBoxDatabaseName")).Text = "Contacts DB";
+				done += step + ";";
+				Modal.Press(form, step == "Finish" ? "Finish" : "Next >");
+				return step == "Finish";
+			}))
+				Assert.Equal(DialogResult.OK, new DatabaseWizard().New(database, databases));
+			Assert.Equal("Provider;Server;Database;Preview;Finish;", done);
+			Assert.Equal("Contacts DB", database.Name);
+			Assert.Contains("contacts", database.GetTableNames());
+		}
+
+		[Fact]
+		public void ARunWritesTheResultsIntoTheMappedColumns()
+		{
+			DBSource source = Source();
+			RecipientsSource recipients = new RecipientsSource();
+			recipients.Type = RecipientsSourceType.Database;
+			recipients.DBSource = source;
+			AppGlobals.Registration = new Common.Registration("vendor-site.example", "EV", "verifier", AppGlobals.HKEY);
+			Sql("DELETE FROM contacts WHERE Email LIKE 'z%'");
+			Sql("INSERT INTO contacts (Email, Code, Date) VALUES ('recent@x.test', 1, NOW())");
+			AppGlobals.Settings.DontCheckGoodEmailsWithin = true;
+			Conveyer run = App.Run(recipients);
+
+			Assert.Equal(4, run.SendMgr.CountTotal);
+			Assert.Equal(2, run.SendMgr.CountOK);
+			Assert.Equal(DBNull.Value, Sql("SELECT Result FROM contacts WHERE Email = 'recent@x.test'"));
+			Assert.Equal(1, Convert.ToInt32(Sql("SELECT Code FROM contacts WHERE Email = 'known@good.test'")));
+			Assert.Equal("Bad email address", Sql("SELECT Result FROM contacts WHERE Email = 'nobody@good.test'"));
+			Assert.Contains("RCPT TO:<nobody@good.test>", (string)Sql("SELECT Log FROM contacts WHERE Email = 'nobody@good.test'"));
+			Assert.Equal("mx.good.test", Sql("SELECT SMTPServer FROM contacts WHERE Email = 'known@good.test'"));
+			source.GetDBStatistics();
+			Assert.Equal(new[] { 0, 2, 0, 2 }, source.statescnt.Take(4));
+		}
+
+		[Fact]
+		public void TheViewPagesThroughTheTableAndShowsTheLogOfARow()
+		{
+			Form form = new Form();
+			form.ClientSize = new System.Drawing.Size(500, 400);
+			EmailListBox box = new EmailListBox();
+			box.Dock = DockStyle.Fill;
+			form.Controls.Add(box);
+			form.Show();
+			DBSource source = Source();
+			TableViewInfo view = new TableViewInfo();
+			view.Add(new ColumnViewInfo("Email", true));
+			view.Add(new ColumnViewInfo("Code", true));
+			box.GetColor = code => AppGlobals.SendingResults[code].Color;
+			box.Bind(source.GetTable(), view, source.FieldMappings);
+
+			SourceGrid2.Grid grid = Modal.Find<SourceGrid2.Grid>(box, g => true);
+			Assert.True(box.pgsize > 1 && box.pgsize < 30);
+			Assert.Equal(box.pgsize + 1, grid.Rows.Count);
+			Assert.Equal("known@good.test", grid[1, 1].Value);
+			box.buttonNext.PerformClick();
+			Assert.Equal("nobody@good.test", grid[1, 1].Value);
+			box.buttonLast.PerformClick();
+			Assert.Equal("z26@x.test", grid[grid.Rows.Count - 1, 1].Value);
+			Assert.Equal(AppGlobals.SendingResults[1].Color, grid[1, 1].BackColor);
+
+			MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			mouseDown.Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 40, grid.Rows[0].Height + 2, 0) });
+			Assert.Equal("log " + (27 - box.pgsize), Modal.Find<RichTextBox>(box, r => true).Text);
+
+			int pageSize = box.pgsize;
+			form.ClientSize = new System.Drawing.Size(500, 800);
+			Application.DoEvents();
+			Assert.True(box.pgsize > pageSize);
+			form.Dispose();
+		}
+	}
+}
