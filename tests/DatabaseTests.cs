@@ -109,6 +109,53 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SourcesAreRenamedCountedAndRemoved()
+		{
+			DBSources sources = SavedList.Deserialize<DBSources>(FileNames.DBSources);
+			sources.Clear();
+			sources.Add(Source());
+			DBSource other = Source();
+			other.Name = "other";
+			sources.Add(other);
+			Form form = new Form();
+			DBSourceBox box = new DBSourceBox();
+			form.Controls.Add(box);
+			form.Show();
+			box.Bind(new Databases(), sources);
+			MethodInfo click = typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance);
+			Action<string> press = text => click.Invoke(box.toolBar, new object[] { new ToolBarButtonClickEventArgs(box.toolBar.Buttons.Cast<ToolBarButton>().First(b => b.Text == text)) });
+
+			string said = "";
+			using (new Modal(f =>
+			{
+				if (!(f is RenameDBSourceDlg)) { said += Modal.Text(f); return Modal.Press(f, "OK"); }
+				TextBox name = Modal.Find<TextBox>(f, t => true);
+				if (said.Length == 0 && name.Text == "contacts") { name.Text = "other"; Modal.Press(f, "OK"); return false; }
+				if (said.Length == 0 || name.Text != "") return false;
+				name.Text = "renamed";
+				return Modal.Press(f, "OK");
+			}))
+				press("Rename");
+			Assert.Contains("Can't use a name which is in use", said);
+			Assert.Equal("renamed", SavedList.Deserialize<DBSources>(FileNames.DBSources)[0].Name);
+
+			string counts = null;
+			using (new Modal(f =>
+			{
+				counts = string.Join(";", Modal.Find<ListView>(f, l => true).Items.Cast<ListViewItem>().Select(i => i.Text + "=" + i.SubItems[1].Text));
+				f.BeginInvoke(new MethodInvoker(f.Close));
+				return true;
+			}))
+				press("Statistics");
+			Assert.Equal("New=3;Good=27;Bad=0;Total=30", counts);
+
+			using (new Modal("OK"))
+				press("Remove");
+			Assert.Equal(new[] { "other" }, SavedList.Deserialize<DBSources>(FileNames.DBSources).Cast<DBSource>().Select(s => s.Name));
+			form.Dispose();
+		}
+
+		[Fact]
 		public void TheViewPagesThroughTheTableAndShowsTheLogOfARow()
 		{
 			Form form = new Form();
