@@ -109,6 +109,40 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheSourceWizardMapsATableOfADatabase()
+		{
+			Databases databases = new Databases();
+			databases.Add(Source().Database);
+			DBSources sources = SavedList.Deserialize<DBSources>(FileNames.DBSources);
+			sources.Clear();
+			Form form = new Form();
+			DBSourceBox box = new DBSourceBox();
+			form.Controls.Add(box);
+			form.Show();
+			box.Bind(databases, sources);
+			string done = "";
+			using (new Modal(f =>
+			{
+				if (!(f is DBSourceWizard)) return Modal.Press(f, "OK");
+				string step = Modal.Find<TabControl>(f, t => true).SelectedTab.Text;
+				if (done.EndsWith(step + ";")) return false;
+				ListView list = Modal.Find<ListView>(f.Controls.Find(step == "Database" ? "databasesBox" : "databaseExplorerBox", true)[0], l => l.Items.Count > 0);
+				if (step == "Database" || step == "Table")
+					list.Items.Cast<ListViewItem>().First(i => i.Text == (step == "Table" ? "contacts" : "test")).Selected = true;
+				done += step + ";";
+				Modal.Press(f, step == "Name" ? "Finish" : "Next >");
+				return step == "Name";
+			}))
+				box.Add();
+			Assert.Equal("Database;Table;Mapping;Name;", done);
+			DBSource added = SavedList.Deserialize<DBSources>(FileNames.DBSources)[0];
+			Assert.Equal("contacts", added.Name);
+			Assert.Equal("Email", added.FieldMappings["Email"].TableField);
+			Assert.Equal("Log", added.FieldMappings["Log"].TableField);
+			form.Dispose();
+		}
+
+		[Fact]
 		public void SourcesAreRenamedCountedAndRemoved()
 		{
 			DBSources sources = SavedList.Deserialize<DBSources>(FileNames.DBSources);
