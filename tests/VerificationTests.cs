@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Linq;
 using System.Windows.Forms;
 using Common;
 using Engine.DNS;
+using Engine.SMTP;
 using Verifier;
 using Xunit;
 
@@ -64,20 +69,100 @@ namespace Tests
 			}
 		}
 
-		[Fact]
-		public void StopEndsTheRun()
+		/// <summary>
+		/// A mail server of the test's own on a free port: it greets once let, takes every
+		/// recipient, refuses MAIL FROM when told, and closes the connection on QUIT.
+		/// </summary>
+		private class Server : IDisposable
 		{
-			File.WriteAllLines(AppGlobals.SimpleSource.FileNameSource, Enumerable.Repeat("known@good.test", 40));
-			RecipientsSource source = new RecipientsSource();
-			source.Type = RecipientsSourceType.Text;
-			source.TextSource = AppGlobals.SimpleSource;
-			AppGlobals.Conveyer.source = source;
-			AppGlobals.Conveyer.Start();
-			Modal.Pump(() => AppGlobals.Conveyer.State == ConveyerState.Working);
-			AppGlobals.Conveyer.Stop();
-			Modal.Pump(() => !AppGlobals.Conveyer.Busy);
-			Assert.Equal(ConveyerState.Stopped, AppGlobals.Conveyer.State);
-			Assert.True(AppGlobals.Conveyer.SendMgr.CountProcessed < 40);
+			public ManualResetEvent Greet = new ManualResetEvent(true);
+			public string MailReply = "250 OK";
+			public List<TcpClient> Clients = new List<TcpClient>();
+			private TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+
+			public Server()
+			{
+				listener.Start();
+				SMTPSender.Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+						{
+							TcpClient client = listener.AcceptTcpClient();
+							lock (Clients) Clients.Add(client);
+							new Thread(() => Talk(client)).Start();
+						}
+					}
+					catch (SocketException) {}
+				}).Start();
+			}
+
+			private void Talk(TcpClient client)
+			{
+				try
+				{
+					Greet.WaitOne();
+					StreamReader reader = new StreamReader(client.GetStream());
+					StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+					writer.WriteLine("220 test");
+					string line;
+					while ((line = reader.ReadLine()) != null && !line.StartsWith("QUIT"))
+						writer.WriteLine(line.StartsWith("MAIL") ? MailReply : "250 OK");
+				}
+				catch (Exception) {}
+				client.Close();
+			}
+
+			public void Dispose()
+			{
+				SMTPSender.Port = 25;
+				listener.Stop();
+				lock (Clients) Clients.ForEach(c => c.Close());
+				Greet.Set();
+			}
+		}
+
+		[Fact]
+		public void AStoppedRunsLateChecksStayOutOfTheNextRun()
+		{
+			using (Server server = new Server())
+			{
+				server.Greet.Reset();
+				File.WriteAllLines(AppGlobals.SimpleSource.FileNameSource, Enumerable.Range(0, 20).Select(i => "user" + i + "@good.test"));
+				RecipientsSource source = new RecipientsSource();
+				source.Type = RecipientsSourceType.Text;
+				source.TextSource = AppGlobals.SimpleSource;
+				AppGlobals.Conveyer.source = source;
+				AppGlobals.Conveyer.Start();
+				Modal.Pump(() => server.Clients.Count == AppGlobals.Settings.SMTPSettings.ThreadsCount);
+				AppGlobals.Conveyer.Stop();
+				Modal.Pump(() => !AppGlobals.Conveyer.Busy);
+				Assert.Equal(ConveyerState.Stopped, AppGlobals.Conveyer.State);
+			}
+			Modal.Pump(() => AppGlobals.DirectMailer.ActiveThreads == 0);
+
+			Conveyer run = App.Verify("known@good.test", "nobody@good.test");
+			Assert.Equal(2, run.SendMgr.CountProcessed);
+			Assert.Equal(1, run.SendMgr.CountFailed);
+			Assert.Equal("nobody@good.test\n", App.Read(AppGlobals.SimpleSource.FileNameBad));
+		}
+
+		[Fact]
+		public void TheRecipientsReplyStandsAndARefusedSenderIsTold()
+		{
+			using (Server server = new Server())
+			{
+				App.Verify("anyone@good.test");
+				string log = App.Read(AppGlobals.SimpleSource.FileNameLog);
+				Assert.Contains("anyone@good.test\tmx.good.test\tOK", log);
+				Assert.DoesNotContain("Can't connect", log);
+
+				server.MailReply = "550 5.7.1 sender refused";
+				App.Verify("anyone@good.test");
+				Assert.Contains("anyone@good.test\tmx.good.test\tSender rejected", App.Read(AppGlobals.SimpleSource.FileNameLog));
+			}
 		}
 
 		[Fact]

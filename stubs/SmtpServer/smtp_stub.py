@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the recipients' mail servers: a small SMTP server that knows its mailboxes
-from a file (one address a line). RCPT TO a known mailbox gets 250, any other 550; a message
-after DATA is taken and dropped, nothing is sent on.
+from a file (one address a line). RCPT TO a known mailbox gets 250, any other 550; nothing is
+sent on.
 
 usage: smtp_stub.py MAILBOXES_FILE [PORT] [ADDRESS]   (defaults: 25, 127.0.0.1)"""
 import socketserver
@@ -16,14 +16,8 @@ class Handler(socketserver.StreamRequestHandler):
         with open(sys.argv[1]) as f:
             mailboxes = {line.strip().lower() for line in f if line.strip()}
         self.reply("220 stub ESMTP ready")
-        data = False
         for raw in self.rfile:
             line = raw.decode(errors="replace").rstrip("\r\n")
-            if data:
-                if line == ".":
-                    data = False
-                    self.reply("250 OK message dropped")
-                continue
             command = line[:4].upper()
             if command in ("HELO", "EHLO"):
                 self.reply("250 stub")
@@ -32,9 +26,6 @@ class Handler(socketserver.StreamRequestHandler):
             elif command == "RCPT":
                 address = line.partition(":")[2].strip().strip("<>").lower()
                 self.reply("250 OK" if address in mailboxes else "550 5.1.1 <%s>: user unknown" % address)
-            elif command == "DATA":
-                data = True
-                self.reply("354 End data with <CR><LF>.<CR><LF>")
             elif command == "QUIT":
                 self.reply("221 Bye")
                 return

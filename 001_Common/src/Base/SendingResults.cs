@@ -29,7 +29,7 @@ namespace Common
 		/// <summary>
 		/// Codes that the engine gives when no SMTP reply was had.
 		/// </summary>
-		public const int DomainNotFound = -1, ConnectFailed = -2, DnsFailed = -3, Timeout = -4;
+		public const int DomainNotFound = -1, ConnectFailed = -2, DnsFailed = -3, Timeout = -4, SenderRejected = -5;
 
 		public SendingResults()
 		{
@@ -65,6 +65,7 @@ namespace Common
 			else if (code == ConnectFailed) result = 8;
 			else if (code == DnsFailed) result = 11;
 			else if (code == Timeout) result = 10;
+			else if (code == SenderRejected) result = 12;
 			else if (code >= 500 && Contains(message, "block", "spam", "blacklist", "listed", "reputation", "policy")) result = 13;
 			else if (code == 552 || code == 452 || Contains(message, "quota", "mailbox full")) result = 7;
 			else if (code >= 550 && code <= 553) result = 3;

@@ -104,7 +104,6 @@ namespace Engine.SMTP
 				SetReply(ex.NameError ? SendingResults.DomainNotFound : SendingResults.DnsFailed, ex.Message);
 				return;
 			}
-			SetReply(SendingResults.ConnectFailed, "Can't connect to a mail server of the domain");
 			foreach (string host in hosts)
 			{
 				try
@@ -122,6 +121,7 @@ namespace Engine.SMTP
 					AddLog(ex.Message);
 				}
 			}
+			SetReply(SendingResults.ConnectFailed, "Can't connect to a mail server of the domain");
 		}
 
 		/// <summary>
@@ -148,22 +148,27 @@ namespace Engine.SMTP
 				reader = new StreamReader(stream, Encoding.ASCII);
 				writer = new StreamWriter(stream, Encoding.ASCII);
 				writer.NewLine = "\r\n";
+				SMTPReply reply = null;
 				try
 				{
 					task.Status = "Checking on " + smtpHost;
-					if (Command(null) != 220 || Command("HELO " + task.DomainForHELO) != 250
-						|| Command("MAIL FROM:<" + task.From + ">") != 250)
+					if (Command(null) != 220)
 						return true;
-					int code = Command("RCPT TO:<" + task.Rcpt + ">");
-					SMTPReply reply = task.Reply;
-					if (code == 250 && task.Message.Length > 0 && Command("DATA") == 354)
-						Command(task.Message.Replace("\r\n.", "\r\n..") + "\r\n.");
+					if (Command("HELO " + task.DomainForHELO) != 250 || Command("MAIL FROM:<" + task.From + ">") != 250)
+					{
+						task.Reply.IntCode = SendingResults.SenderRejected;
+						return true;
+					}
+					Command("RCPT TO:<" + task.Rcpt + ">");
+					reply = task.Reply;
 					Command("QUIT");
 					task.Reply = reply;
 				}
 				catch (IOException ex)
 				{
-					SetReply(SendingResults.Timeout, ex.Message);
+					// The RCPT reply stands whatever QUIT does.
+					if (reply == null)
+						SetReply(SendingResults.Timeout, ex.Message);
 				}
 				return true;
 			}

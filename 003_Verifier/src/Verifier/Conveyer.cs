@@ -97,7 +97,7 @@ namespace Verifier
 			SharewareStop = false;
 			SendMgr.CountTotal = source.GetCount();
 
-			tasks.Clear();
+			lock(tasks) tasks.Clear();
 
 			// Overwrites the stored sending type before Setup reads the settings.
 			AppGlobals.Settings.SMTPSettings.SendingType = Engine.SMTP.SendingType.FromMany;
@@ -124,7 +124,7 @@ namespace Verifier
 			
 			AppGlobals.DirectMailer.Stop();
 			
-			tasks.Clear();
+			lock(tasks) tasks.Clear();
 		}
 
 		private void Run()
@@ -330,7 +330,12 @@ namespace Verifier
 				while (AppGlobals.DirectMailer.Processed.Count > 0)
 				{
 					SMTPTask task = AppGlobals.DirectMailer.Processed.Dequeue();
-					tasks.Remove(task);
+					lock(tasks)
+					{
+						// A check that ended after Stop belongs to no run.
+						if (!tasks.Contains(task)) continue;
+						tasks.Remove(task);
+					}
 
 					int code = task.Reply.IntCode;
 					string message = task.Reply.Message.ToLower();
