@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Verifier;
 
@@ -61,6 +62,14 @@ namespace Tests
 			Modal.Pump(() => finished, 60000);
 			conveyer.Finished -= done;
 			return conveyer;
+		}
+
+		/// <summary>
+		/// A control that the object keeps in a private field.
+		/// </summary>
+		public static T Field<T>(object obj, string name)
+		{
+			return (T)obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
 		}
 
 		public static string Read(string fileName)

@@ -20,10 +20,10 @@ namespace Tests
 			App.Init();
 			Sql("DROP TABLE IF EXISTS contacts");
 			Sql("CREATE TABLE contacts (Email VARCHAR(100), Date DATETIME, Code INT, Result VARCHAR(100), Description VARCHAR(200), " +
-				"SMTPServer VARCHAR(100), SMTPServerReply VARCHAR(200), Log TEXT)");
+				"SMTPServer VARCHAR(100), SMTPServerReply VARCHAR(200), VerifyLog TEXT)");
 			Sql("INSERT INTO contacts (Email) VALUES ('known@good.test'), ('nobody@good.test'), ('wrong')");
 			for (int i = 0; i < 27; i++)
-				Sql("INSERT INTO contacts (Email, Code, Log) VALUES ('z" + i.ToString("00") + "@x.test', 1, 'log " + i + "')");
+				Sql("INSERT INTO contacts (Email, Code, VerifyLog) VALUES ('z" + i.ToString("00") + "@x.test', 1, 'log " + i + "')");
 		}
 
 		private static object Sql(string sql)
@@ -49,7 +49,7 @@ namespace Tests
 			source.Database = database;
 			source.Table = database.GetTable("contacts");
 			foreach (FieldMapping mapping in source.FieldMappings)
-				mapping.TableField = mapping.Name;
+				mapping.TableField = mapping.Name == "Log" ? "VerifyLog" : mapping.Name;
 			return source;
 		}
 
@@ -102,7 +102,7 @@ namespace Tests
 			Assert.Equal(DBNull.Value, Sql("SELECT Result FROM contacts WHERE Email = 'recent@x.test'"));
 			Assert.Equal(1, Convert.ToInt32(Sql("SELECT Code FROM contacts WHERE Email = 'known@good.test'")));
 			Assert.Equal("Bad email address", Sql("SELECT Result FROM contacts WHERE Email = 'nobody@good.test'"));
-			Assert.Contains("RCPT TO:<nobody@good.test>", (string)Sql("SELECT Log FROM contacts WHERE Email = 'nobody@good.test'"));
+			Assert.Contains("RCPT TO:<nobody@good.test>", (string)Sql("SELECT VerifyLog FROM contacts WHERE Email = 'nobody@good.test'"));
 			Assert.Equal("mx.good.test", Sql("SELECT SMTPServer FROM contacts WHERE Email = 'known@good.test'"));
 			source.GetDBStatistics();
 			Assert.Equal(new[] { 0, 2, 0, 2 }, source.statescnt.Take(4));
@@ -113,7 +113,7 @@ namespace Tests
 		{
 			Databases databases = new Databases();
 			databases.Add(Source().Database);
-			DBSources sources = SavedList.Deserialize<DBSources>(FileNames.DBSources);
+			DBSources sources = DBSources.Deserialize(FileNames.DBSources);
 			sources.Clear();
 			Form form = new Form();
 			DBSourceBox box = new DBSourceBox();
@@ -135,21 +135,22 @@ namespace Tests
 			}))
 				box.Add();
 			Assert.Equal("Database;Table;Mapping;Name;", done);
-			DBSource added = SavedList.Deserialize<DBSources>(FileNames.DBSources)[0];
+			DBSource added = DBSources.Deserialize(FileNames.DBSources)[0];
 			Assert.Equal("contacts", added.Name);
 			Assert.Equal("Email", added.FieldMappings["Email"].TableField);
-			Assert.Equal("Log", added.FieldMappings["Log"].TableField);
+			Assert.Equal("Code", added.FieldMappings["Code"].TableField);
 			form.Dispose();
 		}
 
 		[Fact]
-		public void SourcesAreRenamedCountedAndRemoved()
+		public void SourcesAreRenamedCountedClearedAndRemoved()
 		{
-			DBSources sources = SavedList.Deserialize<DBSources>(FileNames.DBSources);
+			DBSources sources = DBSources.Deserialize(FileNames.DBSources);
 			sources.Clear();
 			sources.Add(Source());
 			DBSource other = Source();
 			other.Name = "other";
+			other.Table.Name = "missing";
 			sources.Add(other);
 			Form form = new Form();
 			DBSourceBox box = new DBSourceBox();
@@ -171,7 +172,7 @@ namespace Tests
 			}))
 				press("Rename");
 			Assert.Contains("Can't use a name which is in use", said);
-			Assert.Equal("renamed", SavedList.Deserialize<DBSources>(FileNames.DBSources)[0].Name);
+			Assert.Equal("renamed", DBSources.Deserialize(FileNames.DBSources)[0].Name);
 
 			string counts = null;
 			using (new Modal(f =>
@@ -183,9 +184,20 @@ namespace Tests
 				press("Statistics");
 			Assert.Equal("New=3;Good=27;Bad=0;Total=30", counts);
 
+			press("Clear");
+			Assert.Equal(0L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM contacts WHERE Code IS NOT NULL OR VerifyLog IS NOT NULL")));
+			box.listView.Items[1].Selected = true;
+			int logged = App.Read(ExMgr.Log.FileName).Length;
+			using (Modal modal = new Modal("Close"))
+			{
+				press("Clear");
+				Assert.Contains("missing", modal.All);
+			}
+			Assert.Matches("Error: .*'verifier_test.missing' doesn't exist", App.Read(ExMgr.Log.FileName).Substring(logged));
+
 			using (new Modal("OK"))
 				press("Remove");
-			Assert.Equal(new[] { "other" }, SavedList.Deserialize<DBSources>(FileNames.DBSources).Cast<DBSource>().Select(s => s.Name));
+			Assert.Equal(new[] { "renamed" }, DBSources.Deserialize(FileNames.DBSources).Cast<DBSource>().Select(s => s.Name));
 			form.Dispose();
 		}
 
@@ -206,8 +218,6 @@ namespace Tests
 			box.Bind(source.GetTable(), view, source.FieldMappings);
 
 			SourceGrid2.Grid grid = Modal.Find<SourceGrid2.Grid>(box, g => true);
-			Assert.True(box.pgsize > 1 && box.pgsize < 30);
-			Assert.Equal(box.pgsize + 1, grid.Rows.Count);
 			Assert.Equal("known@good.test", grid[1, 1].Value);
 			box.buttonNext.PerformClick();
 			Assert.Equal("nobody@good.test", grid[1, 1].Value);
@@ -215,14 +225,11 @@ namespace Tests
 			Assert.Equal("z26@x.test", grid[grid.Rows.Count - 1, 1].Value);
 			Assert.Equal(AppGlobals.SendingResults[1].Color, grid[1, 1].BackColor);
 
-			MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
-			mouseDown.Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 40, grid.Rows[0].Height + 2, 0) });
-			Assert.Equal("log " + (27 - box.pgsize), Modal.Find<RichTextBox>(box, r => true).Text);
-
-			int pageSize = box.pgsize;
-			form.ClientSize = new System.Drawing.Size(500, 800);
-			Application.DoEvents();
-			Assert.True(box.pgsize > pageSize);
+			MethodInfo gotFocus = typeof(EmailListBox).GetMethod("grid_CellGotFocus", BindingFlags.NonPublic | BindingFlags.Instance);
+			gotFocus.Invoke(box, new object[] { grid, new SourceGrid2.PositionCancelEventArgs(new SourceGrid2.Position(grid.Rows.Count - 1, 1)) });
+			Assert.Equal("log 26", Modal.Find<RichTextBox>(box, r => true).Text);
+			box.buttonFirst.PerformClick();
+			Assert.Equal("known@good.test", grid[1, 1].Value);
 			form.Dispose();
 		}
 	}

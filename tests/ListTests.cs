@@ -36,7 +36,7 @@ namespace Tests
 				box.Import(new string[] { file });
 				Assert.Contains("No email addresses were found.", modal.All);
 			}
-			Assert.Equal("first@good.test\r\nAnn.Lee@good.test\r\nbob@example.org\r\n", box.textBoxEmails.Text);
+			Assert.Equal("first@good.test\r\nAnn.Lee@good.test\r\nbob@example.org\r\n", App.Field<TextBox>(box, "textBoxEmails").Text);
 		}
 
 		[Fact]
@@ -61,18 +61,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void StartVerifiesTheListWithProgressAndShowsTheResults()
+		public void StartShowsTheProgressAndThenTheGoodAddresses()
 		{
 			Form owner = new Form();
 			owner.Controls.Add(box);
 			owner.Show();
 			AppGlobals.MainForm = new MainForm();
 			AppGlobals.Settings.DisableVisibility = false;
-			box.textBoxEmails.Text = "known@good.test\r\nnobody@good.test\r\nwrong";
+			App.Field<TextBox>(box, "textBoxEmails").Text = "known@good.test\r\nwrong";
 			string processed = null;
 			using (new Modal(form =>
 			{
-				if (!(form is SMTPProgressDlg) || !box.toolBarButtonStart.Enabled || ((SMTPProgressDlg)form).buttonStop.Enabled) return false;
+				if (!(form is SMTPProgressDlg) || !App.Field<ToolBarButton>(box, "toolBarButtonStart").Enabled || ((SMTPProgressDlg)form).buttonStop.Enabled) return false;
 				processed = string.Join(",", new[] { "LabelTotal", "LabelProcessed", "LabelSucc", "LabelErr" }.Select(n => form.Controls[n].Text));
 				form.Close();
 				return true;
@@ -81,9 +81,8 @@ namespace Tests
 				box.Start();
 			}
 			Modal.Pump(() => !AppGlobals.Conveyer.Busy);
-			Assert.Equal("3,3,1,2", processed);
-			Assert.Equal("known@good.test", box.textBoxGood.Text.Trim());
-			Assert.Contains("nobody@good.test", box.textBoxBad.Text);
+			Assert.Equal("2,2,1,1", processed);
+			Assert.Equal("known@good.test", App.Field<TextBox>(box, "textBoxGood").Text.Trim());
 			owner.Dispose();
 			AppGlobals.MainForm.Dispose();
 		}

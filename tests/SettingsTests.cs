@@ -20,12 +20,11 @@ namespace Tests
 			int page = -1;
 			using (new Modal(form =>
 			{
-				SettingsDlg dlg = (SettingsDlg)form;
-				page = dlg.tabControl.SelectedIndex;
-				dlg.textBoxMailFrom.Text = "me@good.test";
-				dlg.upDownThreads.Value = 7;
-				dlg.checkBoxGood.Checked = true;
-				dlg.upDownGoodDays.Value = 12;
+				page = App.Field<TabControl>(form, "tabControl").SelectedIndex;
+				App.Field<TextBox>(form, "textBoxMailFrom").Text = "me@good.test";
+				App.Field<NumericUpDown>(form, "upDownThreads").Value = 7;
+				App.Field<CheckBox>(form, "checkBoxGood").Checked = true;
+				App.Field<NumericUpDown>(form, "upDownGoodDays").Value = 12;
 				return Modal.Press(form, "OK");
 			}))
 			{
@@ -43,7 +42,7 @@ namespace Tests
 
 			using (new Modal(form =>
 			{
-				((SettingsDlg)form).textBoxMailFrom.Text = "other@good.test";
+				App.Field<TextBox>(form, "textBoxMailFrom").Text = "other@good.test";
 				return Modal.Press(form, "Cancel");
 			}))
 				AppGlobals.settingsDlg.ShowDialog();
@@ -74,7 +73,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DomainRulesAreAddedEditedDeletedAndSaved()
+		public void DomainRulesAreAddedEditedSavedAppliedAndDeleted()
 		{
 			DomainRulesBox box = new DomainRulesBox();
 			Form page = new Form();
@@ -98,12 +97,14 @@ namespace Tests
 			{
 				Modal.Find<ComboBox>(form, c => true).SelectedIndex = (int)DomainAction.MarkBad;
 				edited = true;
-				return Modal.Press(form, "Cancel");
+				return Modal.Press(form, "OK");
 			}))
 				box.Edit();
 			Assert.True(edited);
-			Assert.Equal(DomainAction.MarkGood, AppGlobals.DomainRules["x.test"].Action);
-			Assert.Equal("Mark as Good", box.listView.Items[0].SubItems[1].Text);
+			Assert.Equal(DomainAction.MarkBad, DomainRules.Deserialize(FileNames.DomainRules)["x.test"].Action);
+			Assert.Equal("Mark as Bad", box.listView.Items[0].SubItems[1].Text);
+			App.Verify("someone@x.test");
+			Assert.Contains("someone@x.test\tDomain Rule\tMarked as Bad", App.Read(AppGlobals.SimpleSource.FileNameLog));
 
 			using (new Modal("OK"))
 				box.Remove();

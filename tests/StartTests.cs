@@ -10,14 +10,9 @@ namespace Tests
 {
 	public class StartTests
 	{
-		private static object Field(object obj, string name)
-		{
-			return obj.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
-		}
-
 		private static void Click(string menuItem)
 		{
-			((MenuItem)Field(AppGlobals.MainForm, menuItem)).PerformClick();
+			App.Field<MenuItem>(AppGlobals.MainForm, menuItem).PerformClick();
 		}
 
 		[Fact]
@@ -68,27 +63,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LinksGoToTheDesktopOrTheUserIsTold()
+		public void HelpLinksGoToTheDesktopOrTheUserIsTold()
 		{
+			App.Init();
+			AppGlobals.MainForm = new MainForm();
 			using (Modal modal = new Modal("OK"))
 			{
-				Tools.ShellExecute(AppGlobals.FAQPage);
+				Click("menuItemFAQ");
 				Modal.Pump(() => modal.Seen.Count > 0, 5000);
 				Assert.Contains("No program on this desktop opens", modal.All);
 				Assert.Contains(AppGlobals.FAQPage, modal.All);
 			}
-		}
-
-		[Fact]
-		public void AnErrorReachesTheUserAndTheLog()
-		{
-			App.Init();
-			using (Modal modal = new Modal("Close"))
-			{
-				ExMgr.Error("Test", new Exception("Test ExMgr.Error"));
-				Assert.Contains("Test ExMgr.Error", modal.All);
-			}
-			Assert.Contains("Error: Test", File.ReadAllText(ExMgr.Log.FileName));
+			AppGlobals.MainForm.Dispose();
 		}
 	}
 }

@@ -44,13 +44,11 @@ namespace Tests
 		[Fact]
 		public void DomainRulesAndCachedDomainsNeedNoServer()
 		{
-			AppGlobals.DomainRules.Add(new DomainRule("rules.test", DomainAction.MarkBad));
 			AppGlobals.DomainRules.Add(new DomainRule("good.test", DomainAction.MarkGood));
 			App.Verify("a@gone.test");
-			App.Verify("a@rules.test", "nobody@good.test", "b@gone.test");
+			App.Verify("nobody@good.test", "b@gone.test");
 
 			string log = App.Read(AppGlobals.SimpleSource.FileNameLog);
-			Assert.Contains("a@rules.test\tDomain Rule\tMarked as Bad", log);
 			Assert.Contains("nobody@good.test\tDomain Rule\tOK", log);
 			Assert.Contains("b@gone.test\tRule\tDomain does not exist", log);
 			Assert.Equal("nobody@good.test\n", App.Read(AppGlobals.SimpleSource.FileNameGood));

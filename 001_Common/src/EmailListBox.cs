@@ -642,7 +642,7 @@ namespace Common
 
 
 		private void grid_CellGotFocus(object sender, SourceGrid2.PositionCancelEventArgs e)//Logs
-		{	string log = Convert.ToString( ((System.Data.DataRow)grid[e.Position.Row,0].Tag)["Log"] );
+		{	string log = Convert.ToString( ((System.Data.DataRow)grid[e.Position.Row,0].Tag)[maps["Log"].TableField] );
 		
 			if ( log == null )
 				return;

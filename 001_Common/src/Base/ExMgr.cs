@@ -12,6 +12,7 @@ namespace Common
 	public class ExMgr
 	{
 		public delegate void DelegateSendWebBugReport(string report);
+		private delegate void ErrorDelegate(Exception ex);
 		public static DelegateSendWebBugReport handlerSendAlertReport;
 		public static DelegateSendWebBugReport handlerSendErrorReport;
 		public static TextLog Log;
@@ -31,9 +32,14 @@ namespace Common
 			Report("Error", message, ex, handlerSendErrorReport);
 			Form main = StaticCommon.MainForm;
 			if (main != null && main.IsHandleCreated && main.InvokeRequired)
-				main.Invoke(new VoidDelegate(delegate { new MainErrorDlg().Open(ex); }));
+				main.Invoke(new ErrorDelegate(ShowError), new object[] { ex });
 			else
-				new MainErrorDlg().Open(ex);
+				ShowError(ex);
+		}
+
+		private static void ShowError(Exception ex)
+		{
+			new MainErrorDlg().Open(ex);
 		}
 
 		public static void OnThreadException(object sender, ThreadExceptionEventArgs e)
@@ -80,11 +86,7 @@ namespace Common
 			textBox.SetBounds(8, 8, 444, 206);
 			buttonSend.Text = "Send Report";
 			buttonSend.SetBounds(270, 224, 90, 26);
-			buttonSend.Click += delegate
-			{
-				if (handlerSendWebBugReport != null)
-					handlerSendWebBugReport(textBox.Text);
-			};
+			buttonSend.Click += new EventHandler(buttonSend_Click);
 			buttonClose.Text = "Close";
 			buttonClose.DialogResult = DialogResult.OK;
 			buttonClose.SetBounds(366, 224, 86, 26);
@@ -97,6 +99,12 @@ namespace Common
 			textBox.Text = ex.Message + "\r\n\r\n" + ex;
 			ShowDialog();
 		}
+
+		private void buttonSend_Click(object sender, EventArgs e)
+		{
+			if (handlerSendWebBugReport != null)
+				handlerSendWebBugReport(textBox.Text);
+		}
 	}
 
 	/// <summary>
@@ -106,6 +114,7 @@ namespace Common
 	{
 		public static string ReportUrl = "http://www.vendor-site.example/report.php";
 		private static string info = string.Empty;
+		private string report;
 
 		public static void StartSendReports(string hkey, string productKey, string product, string version)
 		{
@@ -114,18 +123,22 @@ namespace Common
 
 		public static void SendWebBugReport(string report)
 		{
-			Thread thread = new Thread(delegate()
-			{
-				try
-				{
-					WebClient client = new WebClient();
-					client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-					client.UploadString(ReportUrl, info + "&report=" + Uri.EscapeDataString(report));
-				}
-				catch {}
-			});
+			WebReports sending = new WebReports();
+			sending.report = report;
+			Thread thread = new Thread(new ThreadStart(sending.Send));
 			thread.IsBackground = true;
 			thread.Start();
+		}
+
+		private void Send()
+		{
+			try
+			{
+				WebClient client = new WebClient();
+				client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+				client.UploadString(ReportUrl, info + "&report=" + Uri.EscapeDataString(report));
+			}
+			catch {}
 		}
 	}
 }

@@ -109,7 +109,7 @@ namespace AppCommon
 			buttonClose.Text = "Close";
 			buttonClose.DialogResult = DialogResult.Cancel;
 			buttonClose.SetBounds(270, 110, 80, 26);
-			buttonClose.Click += delegate { Close(); };
+			buttonClose.Click += new EventHandler(buttonClose_Click);
 			Controls.AddRange(new Control[] { labelStatus, labelName, textBoxName, labelKey, textBoxKey, buttonRegister, buttonClose });
 			CancelButton = buttonClose;
 		}
@@ -140,6 +140,11 @@ namespace AppCommon
 			else
 				Dialogs.Warning("The registration server could not confirm the key. The program stays in trial mode.");
 			Bind(registration);
+		}
+
+		private void buttonClose_Click(object sender, EventArgs e)
+		{
+			Close();
 		}
 	}
 }

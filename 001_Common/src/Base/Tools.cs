@@ -64,7 +64,7 @@ namespace Common
 		public static void Information(Control owner, string text)
 		{
 			if (owner != null && owner.IsHandleCreated && owner.InvokeRequired)
-				owner.Invoke(new VoidDelegate(delegate { Information(text); }));
+				owner.Invoke(new StringDelegate(Information), new object[] { text });
 			else
 				Information(text);
 		}

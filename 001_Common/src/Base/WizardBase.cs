@@ -5,6 +5,7 @@ using System.Windows.Forms;
 namespace Common
 {
 	public delegate void VoidDelegate();
+	public delegate void StringDelegate(string text);
 
 	/// <summary>
 	/// Base of every dialog: a fixed, centred form.
@@ -47,7 +48,7 @@ namespace Common
 		public void Go(string tabName)
 		{
 			if (wizard.IsHandleCreated && wizard.Visible)
-				wizard.BeginInvoke(new VoidDelegate(delegate { Enter(tabName); }));
+				wizard.BeginInvoke(new StringDelegate(Enter), new object[] { tabName });
 			else
 				Enter(tabName);
 		}
@@ -117,8 +118,8 @@ namespace Common
 			buttonCancel.Text = "Cancel";
 			buttonCancel.SetBounds(334, 10, 76, 26);
 			buttonCancel.DialogResult = DialogResult.Cancel;
-			buttonPrev.Click += delegate { DoAction(ActionType.Prev); };
-			buttonNext.Click += delegate { DoAction(ActionType.Next); };
+			buttonPrev.Click += new EventHandler(buttonPrev_Click);
+			buttonNext.Click += new EventHandler(buttonNext_Click);
 			panelButtons.Height = 46;
 			panelButtons.Dock = DockStyle.Bottom;
 			panelButtons.Controls.AddRange(new Control[] { buttonPrev, buttonNext, buttonCancel });
@@ -138,6 +139,16 @@ namespace Common
 		internal void DoAction(ActionType actionType)
 		{
 			Do(actionType);
+		}
+
+		private void buttonPrev_Click(object sender, EventArgs e)
+		{
+			DoAction(ActionType.Prev);
+		}
+
+		private void buttonNext_Click(object sender, EventArgs e)
+		{
+			DoAction(ActionType.Next);
 		}
 
 		protected abstract void Do(ActionType actionType);

@@ -28,16 +28,23 @@ namespace Common
 			listView.Columns.Add("Name", 200, HorizontalAlignment.Left);
 			listView.Columns.Add("Provider", 90, HorizontalAlignment.Left);
 			listView.Columns.Add("Server or file", 130, HorizontalAlignment.Left);
-			listView.DoubleClick += delegate { Edit(); };
+			listView.DoubleClick += new EventHandler(listView_DoubleClick);
 			toolBar.Appearance = ToolBarAppearance.Flat;
 			toolBar.TextAlign = ToolBarTextAlign.Right;
 			toolBar.Buttons.AddRange(new ToolBarButton[] { buttonNew, buttonEdit });
-			toolBar.ButtonClick += delegate(object sender, ToolBarButtonClickEventArgs e)
-			{
-				if (e.Button == buttonNew) New(); else Edit();
-			};
+			toolBar.ButtonClick += new ToolBarButtonClickEventHandler(toolBar_ButtonClick);
 			Controls.Add(listView);
 			Controls.Add(toolBar);
+		}
+
+		private void listView_DoubleClick(object sender, EventArgs e)
+		{
+			Edit();
+		}
+
+		private void toolBar_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
+		{
+			if (e.Button == buttonNew) New(); else Edit();
 		}
 
 		public void Open(Databases databases)
@@ -82,8 +89,11 @@ namespace Common
 		{
 			if (listView.SelectedIndices.Count < 1) return;
 			int index = listView.SelectedIndices[0];
-			if (DatabaseWizard.Edit(databases[index], databases) == DialogResult.OK)
+			// The wizard edits a clone, so Cancel leaves the stored connection untouched.
+			Database database = (Database)DBSource.BinaryClone(databases[index]);
+			if (DatabaseWizard.Edit(database, databases) == DialogResult.OK)
 			{
+				databases[index] = database;
 				databases.Serialize();
 				listView.Items[index] = GetItem(databases[index]);
 				listView.Items[index].Selected = true;
@@ -129,21 +139,23 @@ namespace Common
 			tablesBox.Dock = DockStyle.Left;
 			tablesBox.Width = 150;
 			fieldsBox.Dock = DockStyle.Fill;
-			tablesBox.listView.SelectedIndexChanged += delegate
-			{
-				try
-				{
-					string name = tablesBox.SelectedTableName;
-					if (name != null)
-						fieldsBox.Open(database, name, database.GetTable(name).Fields);
-				}
-				catch (Exception ex)
-				{
-					ExMgr.Alert(ex);
-				}
-			};
+			tablesBox.listView.SelectedIndexChanged += new EventHandler(tablesBox_SelectedIndexChanged);
 			Controls.Add(fieldsBox);
 			Controls.Add(tablesBox);
+		}
+
+		private void tablesBox_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			try
+			{
+				string name = tablesBox.SelectedTableName;
+				if (name != null)
+					fieldsBox.Open(database, name, database.GetTable(name).Fields);
+			}
+			catch (Exception ex)
+			{
+				ExMgr.Alert(ex);
+			}
 		}
 
 		public void Open(Database database)
@@ -192,15 +204,17 @@ namespace Common
 			textBox.SetBounds(8, 8, 300, 20);
 			button.SetBounds(314, 7, 30, 22);
 			button.Text = "...";
-			button.Click += delegate
-			{
-				FolderBrowserDialog dialog = new FolderBrowserDialog();
-				dialog.SelectedPath = textBox.Text;
-				if (dialog.ShowDialog() == DialogResult.OK)
-					textBox.Text = dialog.SelectedPath;
-			};
+			button.Click += new EventHandler(button_Click);
 			Controls.Add(textBox);
 			Controls.Add(button);
+		}
+
+		private void button_Click(object sender, EventArgs e)
+		{
+			FolderBrowserDialog dialog = new FolderBrowserDialog();
+			dialog.SelectedPath = textBox.Text;
+			if (dialog.ShowDialog() == DialogResult.OK)
+				textBox.Text = dialog.SelectedPath;
 		}
 
 		public string DirectoryName

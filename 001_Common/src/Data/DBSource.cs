@@ -87,7 +87,7 @@ namespace Common
 			return (DBSource)BinaryClone(this);
 		}
 
-		private static object BinaryClone(object obj)
+		internal static object BinaryClone(object obj)
 		{
 			System.IO.MemoryStream stream = new System.IO.MemoryStream();
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
@@ -177,6 +177,11 @@ namespace Common
 		public DBSource this[string name]
 		{
 			get { int i = IndexOf(name); return i < 0 ? null : this[i]; }
+		}
+
+		public static DBSources Deserialize(string fileName)
+		{
+			return (DBSources)SavedList.Deserialize(fileName, new DBSources());
 		}
 
 		protected override string NameOf(object item)

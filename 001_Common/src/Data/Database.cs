@@ -161,16 +161,16 @@ namespace Common
 			BinarySerializer.Serialize(fileName, this);
 		}
 
-		public static T Deserialize<T>(string fileName) where T : SavedList, new()
+		protected static SavedList Deserialize(string fileName, SavedList empty)
 		{
-			T list = null;
+			SavedList list = null;
 			try
 			{
-				list = (T)BinarySerializer.Deserialize(fileName);
+				list = (SavedList)BinarySerializer.Deserialize(fileName);
 			}
 			catch {}
 			if (list == null)
-				list = new T();
+				list = empty;
 			list.fileName = fileName;
 			return list;
 		}
@@ -206,6 +206,11 @@ namespace Common
 		public Database this[string name]
 		{
 			get { int i = IndexOf(name); return i < 0 ? null : this[i]; }
+		}
+
+		public static Databases Deserialize(string fileName)
+		{
+			return (Databases)SavedList.Deserialize(fileName, new Databases());
 		}
 
 		protected override string NameOf(object item)

@@ -61,6 +61,7 @@ namespace Common
 			{
 				if( components != null )
 					components.Dispose();
+				AppGlobals.Conveyer.Finished -= new VoidDelegate(OnStop);
 			}
 			base.Dispose( disposing );
 		}
@@ -541,6 +542,8 @@ namespace Common
 				Start();
 			else if (e.Button == toolBarButtonStop)
 				Stop();
+			else if (e.Button == toolBarButtonClear)
+				Clear();
 		}
 		public void Start()
 		{
@@ -557,8 +560,8 @@ namespace Common
 			if (!AppGlobals.Conveyer.CheckConnection())
 				return;
 			
-			// A handler is added on every start, so OnStop can run more than once per finish after
-			// repeated starts.
+			// Listens once however often Start is pressed; Dispose stops listening.
+			AppGlobals.Conveyer.Finished -= new VoidDelegate(OnStop);
 			AppGlobals.Conveyer.Finished += new VoidDelegate(OnStop);
 			AppGlobals.Conveyer.Start();
 
@@ -571,6 +574,18 @@ namespace Common
 		public void Stop()
 		{
 			AppGlobals.Conveyer.Stop();
+		}
+		/// <summary>
+		/// Clears the verifying results of the selected source.
+		/// </summary>
+		public void Clear()
+		{
+			Verifier.RecipientsSource recipientsSource = new Verifier.RecipientsSource();
+			recipientsSource.Type = Verifier.RecipientsSourceType.Database;
+			recipientsSource.DBSource = DBSource;
+			recipientsSource.ClearResults();
+
+			RefreshView();
 		}
 		/// <summary>
 		/// Re-enables Start and reloads the selected source so new results show.

@@ -71,6 +71,7 @@ namespace Verifier
 								
 				waitDlg = new WaitDlg();
 				waitDlg.Show();
+				Application.DoEvents();
 
 				Registration = new Common.Registration("vendor-site.example", "EV", "verifier",  HKEY);
 
@@ -101,8 +102,8 @@ namespace Verifier
 			Settings     = Settings.Load(FileNames.Settings);
 			DomainRules  = DomainRules.Deserialize(FileNames.DomainRules);
 			Log          = new Common.TextLog(FileNames.Log);
-			Databases    = Common.SavedList.Deserialize<Common.Databases>(FileNames.Databases);
-			DBSources    = Common.SavedList.Deserialize<Common.DBSources>(FileNames.DBSources);
+			Databases    = Common.Databases.Deserialize(FileNames.Databases);
+			DBSources    = Common.DBSources.Deserialize(FileNames.DBSources);
 			ApplicationUpdateData = new Common.ApplicationUpdateData(
 				"http://www.vendor-site.example/upgrade/emailverifier/", "update.xml");
 			SendingResults = new Common.SendingResults();

@@ -13,21 +13,21 @@ namespace Verifier
 	public class SettingsDlg : DialogBase
 	{
 		public int Page;
-		public TabControl tabControl = new TabControl();
-		public TextBox textBoxMailFrom = new TextBox(), textBoxHelo = new TextBox();
-		public TextBox textBoxPrimaryDns = new TextBox(), textBoxSecondaryDns = new TextBox();
-		public NumericUpDown upDownThreads = new NumericUpDown(), upDownTimeout = new NumericUpDown();
-		public NumericUpDown upDownGoodDays = new NumericUpDown(), upDownBadDays = new NumericUpDown();
-		public RadioButton radioButtonDnsTcpIp = new RadioButton(), radioButtonDnsServers = new RadioButton();
-		public CheckBox checkBoxCheckConnection = new CheckBox(), checkBoxGood = new CheckBox(), checkBoxBad = new CheckBox();
-		public CheckBox checkBoxSkipJustBlocked = new CheckBox(), checkBoxDisableVisibility = new CheckBox();
-		public DomainRulesBox domainRulesBox = new DomainRulesBox();
-		public Button buttonOK = new Button(), buttonCancel = new Button();
+		private TabControl tabControl = new TabControl();
+		private TextBox textBoxMailFrom = new TextBox(), textBoxHelo = new TextBox();
+		private TextBox textBoxPrimaryDns = new TextBox(), textBoxSecondaryDns = new TextBox();
+		private NumericUpDown upDownThreads = new NumericUpDown(), upDownTimeout = new NumericUpDown();
+		private NumericUpDown upDownGoodDays = new NumericUpDown(), upDownBadDays = new NumericUpDown();
+		private RadioButton radioButtonDnsTcpIp = new RadioButton(), radioButtonDnsServers = new RadioButton();
+		private CheckBox checkBoxCheckConnection = new CheckBox(), checkBoxGood = new CheckBox(), checkBoxBad = new CheckBox();
+		private CheckBox checkBoxSkipJustBlocked = new CheckBox(), checkBoxDisableVisibility = new CheckBox();
+		private DomainRulesBox domainRulesBox = new DomainRulesBox();
+		private Button buttonOK = new Button(), buttonCancel = new Button();
 
 		public SettingsDlg()
 		{
 			Text = "Settings";
-			ClientSize = new Size(460, 350);
+			ClientSize = new Size(460, 384);
 			TabPage smtp = new TabPage("SMTP"), verification = new TabPage("Verification"), rules = new TabPage("Domain Rules");
 			int y = 12;
 			AddRow(smtp, "MAIL FROM", textBoxMailFrom, ref y);
@@ -46,10 +46,7 @@ namespace Verifier
 			AddRow(smtp, "Secondary DNS", textBoxSecondaryDns, ref y);
 			checkBoxCheckConnection.Text = "Check the connection before a verification";
 			AddRow(smtp, null, checkBoxCheckConnection, ref y);
-			radioButtonDnsServers.CheckedChanged += delegate
-			{
-				textBoxPrimaryDns.Enabled = textBoxSecondaryDns.Enabled = radioButtonDnsServers.Checked;
-			};
+			radioButtonDnsServers.CheckedChanged += new EventHandler(radioButtonDnsServers_CheckedChanged);
 
 			y = 12;
 			checkBoxGood.Text = "Don't check good addresses verified within, days:";
@@ -69,13 +66,13 @@ namespace Verifier
 			rules.Controls.Add(domainRulesBox);
 
 			tabControl.TabPages.AddRange(new TabPage[] { smtp, verification, rules });
-			tabControl.SetBounds(6, 6, 448, 300);
+			tabControl.SetBounds(6, 6, 448, 334);
 			buttonOK.Text = "OK";
-			buttonOK.SetBounds(290, 316, 75, 26);
+			buttonOK.SetBounds(290, 350, 75, 26);
 			buttonOK.Click += new EventHandler(buttonOK_Click);
 			buttonCancel.Text = "Cancel";
 			buttonCancel.DialogResult = DialogResult.Cancel;
-			buttonCancel.SetBounds(375, 316, 75, 26);
+			buttonCancel.SetBounds(375, 350, 75, 26);
 			Controls.AddRange(new Control[] { tabControl, buttonOK, buttonCancel });
 			AcceptButton = buttonOK;
 			CancelButton = buttonCancel;
@@ -95,6 +92,11 @@ namespace Verifier
 				control.SetBounds(10, y, 410, 20);
 			page.Controls.Add(control);
 			y += 28;
+		}
+
+		private void radioButtonDnsServers_CheckedChanged(object sender, EventArgs e)
+		{
+			textBoxPrimaryDns.Enabled = textBoxSecondaryDns.Enabled = radioButtonDnsServers.Checked;
 		}
 
 		protected override void OnVisibleChanged(EventArgs e)

@@ -14,10 +14,10 @@ namespace Verifier
 	/// </summary>
 	public class SimpleSourceBox : UserControl
 	{
-		public ToolBar toolBar = new ToolBar();
-		public ToolBarButton toolBarButtonStart = new ToolBarButton("Start");
-		public ToolBarButton toolBarButtonStop = new ToolBarButton("Stop");
-		public TextBox textBoxEmails = new TextBox(), textBoxGood = new TextBox(), textBoxBad = new TextBox();
+		private ToolBar toolBar = new ToolBar();
+		private ToolBarButton toolBarButtonStart = new ToolBarButton("Start");
+		private ToolBarButton toolBarButtonStop = new ToolBarButton("Stop");
+		private TextBox textBoxEmails = new TextBox(), textBoxGood = new TextBox(), textBoxBad = new TextBox();
 		private SimpleSource source;
 
 		public SimpleSourceBox()
@@ -34,12 +34,14 @@ namespace Verifier
 			toolBar.TextAlign = ToolBarTextAlign.Right;
 			toolBar.Buttons.AddRange(new ToolBarButton[] { toolBarButtonStart, toolBarButtonStop });
 			toolBarButtonStop.Enabled = false;
-			toolBar.ButtonClick += delegate(object sender, ToolBarButtonClickEventArgs e)
-			{
-				if (e.Button == toolBarButtonStart) Start(); else Stop();
-			};
+			toolBar.ButtonClick += new ToolBarButtonClickEventHandler(toolBar_ButtonClick);
 			Controls.Add(split);
 			Controls.Add(toolBar);
+		}
+
+		private void toolBar_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
+		{
+			if (e.Button == toolBarButtonStart) Start(); else Stop();
 		}
 
 		private static Control Titled(string title, TextBox textBox)
@@ -175,12 +177,14 @@ namespace Verifier
 		/// </summary>
 		public void OnStop()
 		{
-			Invoke(new VoidDelegate(delegate
-			{
-				toolBarButtonStart.Enabled = true;
-				toolBarButtonStop.Enabled = false;
-				RefreshResults();
-			}));
+			Invoke(new VoidDelegate(ShowStopped));
+		}
+
+		private void ShowStopped()
+		{
+			toolBarButtonStart.Enabled = true;
+			toolBarButtonStop.Enabled = false;
+			RefreshResults();
 		}
 	}
 }
