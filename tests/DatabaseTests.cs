@@ -59,14 +59,16 @@ namespace Tests
 			Database database = new Database();
 			Databases databases = new Databases();
 			string done = "";
-			using (new Modal(form =>
+			bool other = false;
+			Func<Form, bool> answer = form =>
 			{
 				DatabaseWizard wizard = form as DatabaseWizard;
 				if (wizard == null) return Modal.Press(form, "OK");
 				string step = Modal.Find<TabControl>(form, t => true).SelectedTab.Text;
 				if (done.EndsWith(step + ";")) return false;
 				Func<string, object> field = name => typeof(DatabaseWizard).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
-				if (step == "Provider") wizard.radioButtonMySQL.Checked = true;
+				if (step == "Provider") (other ? wizard.radioButtonOther : wizard.radioButtonMySQL).Checked = true;
+				if (step == "cnstring") ((TextBox)field("textBoxCnString")).Text = "Provider=MySQLProv;Data Source=127.0.0.1;User Id=verifier;Password=verifier;Database=verifier_test";
 				if (step == "Server")
 				{
 					((TextBox)field("textBoxServerName")).Text = "127.0.0.1";
@@ -77,10 +79,20 @@ namespace Tests
 				done += step + ";";
 				Modal.Press(form, step == "Finish" ? "Finish" : "Next >");
 				return step == "Finish";
-			}))
+			};
+			using (new Modal(answer))
 				Assert.Equal(DialogResult.OK, new DatabaseWizard().New(database, databases));
 			Assert.Equal("Provider;Server;Database;Preview;Finish;", done);
 			Assert.Equal("Contacts DB", database.Name);
+			Assert.Contains("contacts", database.GetTableNames());
+
+			// An Other data source is given by its connection string.
+			database = new Database();
+			done = "";
+			other = true;
+			using (new Modal(answer))
+				Assert.Equal(DialogResult.OK, new DatabaseWizard().New(database, databases));
+			Assert.Equal("Provider;cnstring;Preview;Finish;", done);
 			Assert.Contains("contacts", database.GetTableNames());
 		}
 
@@ -111,6 +123,8 @@ namespace Tests
 		[Fact]
 		public void TheSourceWizardMapsATableOfADatabase()
 		{
+			Sql("DROP TABLE IF EXISTS mailing");
+			Sql("CREATE TABLE mailing (Address VARCHAR(100), Code INT, Result VARCHAR(100))");
 			Databases databases = new Databases();
 			databases.Add(Source().Database);
 			DBSources sources = DBSources.Deserialize(FileNames.DBSources);
@@ -120,25 +134,31 @@ namespace Tests
 			form.Controls.Add(box);
 			form.Show();
 			box.Bind(databases, sources);
-			string done = "";
+			// Maps contacts, goes back to pick mailing, maps it, then unmaps its Result column.
+			string[] steps = { "Database", "Table", "Mapping", "Table", "Database", "Table", "Mapping", "Name", "Mapping", "Name" };
+			int k = 0;
 			using (new Modal(f =>
 			{
-				if (!(f is DBSourceWizard)) return Modal.Press(f, "OK");
-				string step = Modal.Find<TabControl>(f, t => true).SelectedTab.Text;
-				if (done.EndsWith(step + ";")) return false;
-				ListView list = Modal.Find<ListView>(f.Controls.Find(step == "Database" ? "databasesBox" : "databaseExplorerBox", true)[0], l => l.Items.Count > 0);
-				if (step == "Database" || step == "Table")
-					list.Items.Cast<ListViewItem>().First(i => i.Text == (step == "Table" ? "contacts" : "test")).Selected = true;
-				done += step + ";";
-				Modal.Press(f, step == "Name" ? "Finish" : "Next >");
-				return step == "Name";
+				if (!(f is DBSourceWizard)) return Modal.Press(f, "OK") || Modal.Press(f, "Close");
+				if (k == steps.Length || Modal.Find<TabControl>(f, t => true).SelectedTab.Text != steps[k]) return false;
+				k++;
+				string pick = k == 1 ? "test" : k == 2 ? "contacts" : k == 4 ? "mailing" : null;
+				if (pick != null)
+					foreach (ListViewItem item in (k == 1 ? ((DatabasesBox)f.Controls.Find("databasesBox", true)[0]).listView : ((DatabaseExplorerBox)f.Controls.Find("databaseExplorerBox", true)[0]).tablesBox.listView).Items)
+						item.Selected = item.Text == pick;
+				if (k == 7) ((ComboBox)f.Controls.Find("Email", true)[0]).SelectedItem = "Address";
+				if (k == 9) ((ComboBox)f.Controls.Find("Result", true)[0]).SelectedItem = "";
+				if (k == 10) Modal.Find<TextBox>(f, t => t.Name == "textBoxName").Text = "mailing";
+				Modal.Press(f, k == 3 || k == 4 || k == 8 ? "< Back" : k == 10 ? "Finish" : "Next >");
+				return k == 10;
 			}))
 				box.Add();
-			Assert.Equal("Database;Table;Mapping;Name;", done);
+			Assert.Equal(10, k);
 			DBSource added = DBSources.Deserialize(FileNames.DBSources)[0];
-			Assert.Equal("contacts", added.Name);
-			Assert.Equal("Email", added.FieldMappings["Email"].TableField);
-			Assert.Equal("Code", added.FieldMappings["Code"].TableField);
+			Assert.Equal("mailing", added.Name);
+			Assert.Equal("Address", added.FieldMappings["Email"].TableField);
+			Assert.Equal("", added.FieldMappings["Date"].TableField);
+			Assert.Equal("SELECT `Address`, `Code` FROM `mailing`", added.SqlText);
 			form.Dispose();
 		}
 
@@ -225,9 +245,23 @@ namespace Tests
 			Assert.Equal("z26@x.test", grid[grid.Rows.Count - 1, 1].Value);
 			Assert.Equal(AppGlobals.SendingResults[1].Color, grid[1, 1].BackColor);
 
-			MethodInfo gotFocus = typeof(EmailListBox).GetMethod("grid_CellGotFocus", BindingFlags.NonPublic | BindingFlags.Instance);
-			gotFocus.Invoke(box, new object[] { grid, new SourceGrid2.PositionCancelEventArgs(new SourceGrid2.Position(grid.Rows.Count - 1, 1)) });
+			// A click on the last row selects it and shows its log; a result updates the row.
+			MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			int last = grid.Rows.Count - 1, y = 2;
+			for (int r = 0; r < last; r++) y += grid.Rows[r].Height;
+			Action click = () => mouseDown.Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 20, y, 0) });
+			click();
 			Assert.Equal("log 26", Modal.Find<RichTextBox>(box, r => true).Text);
+			Assert.Equal("z26@x.test", ((MemFields)box.GetSelectedItems()[0])["Email"].Value);
+			MemFields result = new MemFields();
+			result.Add("Email", "z26@x.test");
+			result.Add("Code", 3);
+			result.Add("Log", "log new");
+			box.Update(result);
+			Assert.Equal("3", grid[last, 2].Value);
+			Assert.Equal(AppGlobals.SendingResults[3].Color, grid[last, 1].BackColor);
+			click();
+			Assert.Equal("log new", Modal.Find<RichTextBox>(box, r => true).Text);
 			box.buttonFirst.PerformClick();
 			Assert.Equal("known@good.test", grid[1, 1].Value);
 			form.Dispose();

@@ -105,6 +105,8 @@ namespace Tests
 			Assert.Equal("Mark as Bad", box.listView.Items[0].SubItems[1].Text);
 			App.Verify("someone@x.test");
 			Assert.Contains("someone@x.test\tDomain Rule\tMarked as Bad", App.Read(AppGlobals.SimpleSource.FileNameLog));
+			Assert.Equal("Unknown error", AppGlobals.SendingResults[2].Name);
+			Assert.Equal(DomainAction.MarkBad, AppGlobals.DomainRules.Clone()[0].Action);
 
 			using (new Modal("OK"))
 				box.Remove();

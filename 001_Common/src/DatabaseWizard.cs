@@ -170,7 +170,7 @@ namespace Common
 									Go("Server");
 									break;
 								default:
-									Go("");
+									Go("cnstring");
 									break;
 							}
 						break;
@@ -239,6 +239,7 @@ namespace Common
 								}
 								if (openFileDialog.ShowDialog()==DialogResult.OK)
 									this.textBoxFileName.Text = openFileDialog.FileName;
+								openFileDialog.Dispose();
 							}
 							else
 								this.textBoxFileName.Text = database.DataSource;
@@ -368,7 +369,7 @@ namespace Common
 									Go("Server");
 									break;
 								default:
-									Go("");
+									Go("cnstring");
 									break;
 							}
 							break;
@@ -911,11 +912,12 @@ namespace Common
 					openFileDialog.Filter = "DBase|*.dbf";
 					break;
 				case DataProviderEnum.Text:
-					openFileDialog.Filter = "Text|*.txt";
+					openFileDialog.Filter = "Text files (*.txt)|*.txt|Lists (*.lst)|*.lst|Comma separated (*.csv)|*.csv|All files (*.*)|*.*";
 					break;
 			}
 			if (openFileDialog.ShowDialog()==DialogResult.OK)
 				this.textBoxFileName.Text = openFileDialog.FileName;
+			openFileDialog.Dispose();
 		}
 
 		public string DataLinkWizard()

@@ -267,7 +267,7 @@ namespace Common
 			StatusField = maps["Code"].TableField;
 
 			// Removes the header row too, because InitColumns inserts it again.
-			if(grid.Rows.Count > 1)
+			if(grid.Rows.Count > 0)
 				grid.Rows.RemoveRange(0, grid.Rows.Count);
 
 			// With no client height or an empty table the control stays disabled and state stays
@@ -305,14 +305,14 @@ namespace Common
 			if(table != null && table.State == DynTable.STATE.OPEN)
 				table.Close();
 
-			if(grid.Rows.Count > 1)
+			if(grid.Rows.Count > 0)
 				grid.Rows.RemoveRange(0, grid.Rows.Count);
 
 			grid.Enabled = false;
 			buttonLast.Enabled = false;
 			buttonFirst.Enabled = false;
-			buttonPrevious.Enabled = true;
-			buttonNext.Enabled = true;
+			buttonPrevious.Enabled = false;
+			buttonNext.Enabled = false;
 			vScrollBar.Enabled = false;
 			vScrollBar.Minimum = 0;
 			vScrollBar.Maximum = 0;
@@ -327,7 +327,10 @@ namespace Common
 		
 			for (int i=0; i<grid.Selection.SelectedRows.Length; i++)
 			{
-				MemFields fields2 = (MemFields)grid[grid.Selection.SelectedRows[i].Index, 0].Tag;
+				DataRow data_row = (DataRow)grid[grid.Selection.SelectedRows[i].Index, 0].Tag;
+				MemFields fields2 = new MemFields();
+				foreach (DataColumn data_column in data_row.Table.Columns)
+					fields2.Add(data_column.ColumnName, data_row[data_column]);
 				fields.Add(fields2);
 			}
 
@@ -480,7 +483,7 @@ namespace Common
 
 				Cell aux = (Cell)grid[i,0];
 
-				string temp = ((MemFields)aux.Tag)[EmailField].Value.ToString();
+				string temp = ((DataRow)aux.Tag)[EmailField].ToString();
 
 				if ( temp == email )
 				{
@@ -503,16 +506,16 @@ namespace Common
 					RowColor = GetColor( Convert.ToInt32(temp.Value) );
 			}
 
-			//update temporary memfields with new data
+			//update the row's DataRow with new data
 
-			MemFields row_fields = (MemFields)grid[row, 0].Tag;
+			DataRow row_fields = (DataRow)grid[row, 0].Tag;
 
 			for ( int i = 0; i < fields.Count; i++ )
 			{
-				temp = row_fields[fields[i].Name];
+				FieldMapping mp = maps[fields[i].Name];
 				
-				if ( temp != null )
-					temp.Value = fields[i].Value;
+				if ( mp != null && row_fields.Table.Columns.Contains(mp.TableField) )
+					row_fields[mp.TableField] = fields[i].Value == null ? DBNull.Value : fields[i].Value;
 			}
 
 			//update cells

@@ -201,13 +201,14 @@ namespace Common
 							Go("Mapping");
 							break;
 
-						// Prev also records the selected table but leaves the mappings alone. A
-						// later Next with a different table still clears them.
+						// Prev also records the selected table, and clears the mappings when the
+						// table changes, as Next does.
 						case ActionType.Prev:
 							TableName=databaseExplorerBox.tablesBox.SelectedTableName;
 							if(this.DBSource.Table==null||this.DBSource.Table.Name!=TableName)
 							{
 								this.DBSource.Table=this.DBSource.Database.GetTable(TableName);
+								this.DBSource.FieldMappings.ClearValue();
 							}
 							Go("Database");
 							break;		
@@ -233,8 +234,10 @@ namespace Common
 								Go("Mapping");
 								return;
 							}
-							// Every mapped column is marked Checked on the table. An empty
-							// TableField means the field is unmapped and is skipped.
+							// Every mapped column is marked Checked on the table, and only those. An
+							// empty TableField means the field is unmapped and is skipped.
+							foreach(Field field in this.DBSource.Table.Fields)
+								field.Checked=false;
 							for(int i=0;i<this.DBSource.FieldMappings.Count;i++)
 							{
 								if(this.DBSource.FieldMappings[i].TableField.Length>0)

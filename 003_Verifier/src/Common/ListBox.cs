@@ -292,6 +292,7 @@ namespace Common
 				return;
 			
 			// When the run finishes, OnStop re-enables Start and reloads the table.
+			AppGlobals.Conveyer.Finished -= new VoidDelegate(OnStop);
 			AppGlobals.Conveyer.Finished += new VoidDelegate(OnStop);
 			AppGlobals.Conveyer.Start();
 			toolBarButtonStart.Enabled = false;

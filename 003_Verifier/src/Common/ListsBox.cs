@@ -501,6 +501,7 @@ namespace Common
             if (!AppGlobals.Conveyer.CheckConnection())
                 return;
 
+            AppGlobals.Conveyer.Finished -= OnStop;
             AppGlobals.Conveyer.Finished += OnStop;
             AppGlobals.Conveyer.Start();
 

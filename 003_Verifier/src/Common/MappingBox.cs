@@ -59,6 +59,8 @@ namespace Common
 			this.fieldMappings=fieldMappings;
 			TableFields=tableFields;
 			
+			for(int i=Controls.Count-1;i>=0;i--)
+				Controls[i].Dispose();
 			Controls.Clear();
 			for(int i=0;i<fieldMappings.Count;i++)
 			{

@@ -38,6 +38,7 @@ namespace Common
 		{
 			this.Name="MappingBox";
 			this.Size=new System.Drawing.Size(440, 288);
+			this.AutoScroll=true;
 		}
 		#endregion
 

@@ -224,9 +224,9 @@ namespace Verifier
 								else if (domainRule.Action == DomainAction.MarkBad)
 								{
 									result = AppGlobals.SendingResults[2];
-									// Renames the shared SendingResults[2] object, so every later
-									// use of it shows this name.
-									result.Name = "Marked as Bad";
+									// A copy of SendingResults[2] under its own name, so the shared
+									// result keeps its name.
+									result = new SendingResult(result.Code, "Marked as Bad", result.Description, result.Color);
 								}
 								Update(email, result, sDomainRule, domainRule.ActionName, string.Empty);
 								continue;

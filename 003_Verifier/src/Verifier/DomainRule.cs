@@ -53,7 +53,7 @@ namespace Verifier
 			DomainRules domainRules = new DomainRules();
 
 			for (int i=0; i<Count; i++)
-				domainRules.Add(this[i].Clone());
+				((ArrayList)domainRules).Add(this[i].Clone());
 
 			return domainRules;
 		}

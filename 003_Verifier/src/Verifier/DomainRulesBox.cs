@@ -214,7 +214,7 @@ namespace Verifier
 				listView.Items[listView.Items.Count-1].Selected = true;
 			}
 
-			DomainRuleDlg.Close();
+			DomainRuleDlg.Dispose();
 		}
 
 		public void Edit()
@@ -238,7 +238,7 @@ namespace Verifier
 					// The index setter does not save, hence the explicit write.
 					DomainRules.Serialize();
 				}
-				else DomainRuleDlg.Dispose();
+				DomainRuleDlg.Dispose();
 			}
 			catch (Exception ex)
 			{

@@ -79,6 +79,7 @@ namespace Verifier
 			//
 			
 			InitializeComponent();
+			onUpdateDelegate = new OnUpdateDelegate(UpdateActiveThreadCount);
 		}			
 
 		/// <summary>
@@ -732,6 +733,7 @@ namespace Verifier
 		{
 			AboutDlg aboutDlg = new AboutDlg();
 			aboutDlg.ShowDialog(this);
+			aboutDlg.Dispose();
 		}
 
 		private void menuItemRegistration_Click(object sender, System.EventArgs e)

@@ -105,14 +105,17 @@ public class RecipientsSource {
 				string cmdStr = sbFields.ToString();
 
 				OleDbConnection cn = new OleDbConnection(this.DBSource.Database.cnstring);
-				cn.Open();
-
 				OleDbCommand cmd = new OleDbCommand(cmdStr, cn);
-				cmd.ExecuteNonQuery();
-				cmd.Dispose();
+				try {
+					cn.Open();
+					cmd.ExecuteNonQuery();
+				}
+				finally {
+					cmd.Dispose();
 
-				cn.Close();
-				cn.Dispose();
+					cn.Close();
+					cn.Dispose();
+				}
 			}
 			catch (Exception ex) {
 				ExMgr.Error(ex);
