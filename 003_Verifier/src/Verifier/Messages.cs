@@ -16,7 +16,7 @@ namespace Verifier
 		/// The trailing space lets a count be appended directly.
 		/// </summary>
 		public const string Total = @"Total: ";
-		public const string TextFilesFiler = @"Text files (*.txt)|*.txt";
+		public const string TextFilesFilter = @"Text files (*.txt)|*.txt";
 		/// <summary>
 		/// The filter is description|pattern pairs, and ';' joins several patterns into one entry.
 		/// The first pair is the default selection.

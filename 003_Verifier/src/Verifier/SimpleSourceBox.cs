@@ -136,7 +136,7 @@ namespace Verifier
 		private void SaveToFile(string text)
 		{
 			SaveFileDialog dialog = new SaveFileDialog();
-			dialog.Filter = Messages.TextFilesFiler;
+			dialog.Filter = Messages.TextFilesFilter;
 			if (dialog.ShowDialog() == DialogResult.OK)
 				TextFile.SaveToFile(dialog.FileName, text);
 		}
