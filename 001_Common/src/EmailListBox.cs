@@ -481,11 +481,9 @@ namespace Common
 			{
 				//get the email of the current row
 
-				Cell aux = (Cell)grid[i,0];
+				string rowEmail = ((DataRow)grid[i,0].Tag)[EmailField].ToString();
 
-				string temp = ((DataRow)aux.Tag)[EmailField].ToString();
-
-				if ( temp == email )
+				if ( rowEmail == email )
 				{
 					UpdateRow(i,newFields);
 					break;	//una vez actualizado el row salimos porque el email debe ser unico y no hace falta recorrer mas
@@ -495,15 +493,15 @@ namespace Common
 
 		private void UpdateRow(int row, MemFields fields)
 		{
-			MemField temp;
+			MemField code;
 			
 			if (GetColor != null)
 			{
-				temp = fields["Code"];
+				code = fields["Code"];
 
 				// Without a Code field RowColor keeps the colour last assigned.
-				if ( temp != null ) 
-					RowColor = GetColor( Convert.ToInt32(temp.Value) );
+				if ( code != null ) 
+					RowColor = GetColor( Convert.ToInt32(code.Value) );
 			}
 
 			//update the row's DataRow with new data

@@ -541,7 +541,7 @@ namespace Common
                 if (DBSource.Database.Status == DatabaseStatusEnum.Destroyed)
                     return;
 
-                DynTable T = DBSource.GetTable();
+                DynTable table = DBSource.GetTable();
 
 
                 TableViewInfo = new TableViewInfo();
@@ -551,16 +551,14 @@ namespace Common
                     if (DBSource.FieldMappings[i].Name != "Log" &&
                         DBSource.FieldMappings[i].TableField.Length > 0)
                     {
-                        ColumnViewInfo ViewInfo = new ColumnViewInfo(
+                        TableViewInfo.Add(new ColumnViewInfo(
                             DBSource.FieldMappings[i].TableField,
-                            true);
-
-                        TableViewInfo.Add(ViewInfo);
+                            true));
                     }
                 }
 
                 emailBox.Bind(
-                    T,
+                    table,
                     TableViewInfo,
                     DBSource.FieldMappings);
             }

@@ -96,9 +96,7 @@ namespace Common
 			LabelDesc.TextAlign=System.Drawing.ContentAlignment.MiddleRight;
 			LabelDesc.Text="* - required";
 
-			Control InfoControl =new Control();
-			InfoControl=LabelDesc;
-			return InfoControl;
+			return LabelDesc;
 		}
 
 		public Control[] GetItem(int i, string Name, bool required)
